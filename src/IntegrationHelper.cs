@@ -77,11 +77,12 @@ namespace LanriTec
             else
             {
                 // Matches the same pattern in the same folder without subfolders, so the result is
-                // full paths of the top-level files found.
+                // full paths of the top-level files found, separated with backslashes as the
+                // importers expect.
                 FileInfo[] Files = d.GetFiles(namePattern);
                 foreach (FileInfo file in Files)
                 {
-                    orderFileNames.Add(file.FullName);
+                    orderFileNames.Add(file.FullName.Replace(Path.DirectorySeparatorChar, '\\'));
                 }
                 return orderFileNames;
             }

@@ -281,8 +281,8 @@ namespace LanriTec {
                             }
                             Console.WriteLine(ex);
                             string output = "SDO Generated the Following Error while adding a Credit Request: \n\n" + ex.ToString();
-                            File.WriteAllText(failedFolderLocationOrders + "\\" + failedFileName + "Error.txt", output);
-                            File.Move(failedFileLocation, failedFolderLocationOrders + "\\" + failedFileName);
+                            File.WriteAllText(failedFolderLocationCreditRequests + "\\" + failedFileName + "Error.txt", output);
+                            File.Move(failedFileLocation, failedFolderLocationCreditRequests + "\\" + failedFileName);
                         }
                     }
                     else
@@ -486,7 +486,7 @@ namespace LanriTec {
                             Console.WriteLine(ex);
                             string output = "SDO Generated the Following Error while adding a Quote: \n\n" + ex.ToString();
                             File.WriteAllText(failedFolderLocationQuotes + "\\" + failedFileName + "Error.txt", output);
-                            File.Move(failedFileLocation, failedFolderLocationOrders + "\\" + failedFileName);
+                            File.Move(failedFileLocation, failedFolderLocationQuotes + "\\" + failedFileName);
                         }
                     }
                     else 
@@ -616,19 +616,20 @@ namespace LanriTec {
                         {
                             foreach (var file in newFiles)
                             {
-                                // failedFileLocation is set before connecting, so a connection
-                                // failure still lets the catch move this file.
+                                // failedFileLocation and failedFileName are set before
+                                // connecting, so a connection failure still lets the catch move
+                                // this file.
                                 failedFileLocation = file;
+                                string[] filePathTokens = file.Split('\\');
+                                string fileName = filePathTokens[filePathTokens.Length - 1];
+                                failedFileName = fileName;
                                 if (!sageIntegrator.IsConnected)
                                 {
                                     sageIntegrator.Connect(workSpaceName, username, password);
                                 }
                                 string docType = "Order";
                                 Dictionary<string, List<string>> dict = IntegrationHelper.GetDictOfLists(file);
-                                string[] filePathTokens = file.Split('\\');
                                 SageDataObject300.SopPost newOrder;
-                                string fileName = filePathTokens[filePathTokens.Length - 1];
-                                failedFileName = fileName;
                                 newOrder = sageIntegrator.CreateNewOrderBasic(dict, printout,false); //the created Sage Order object
                                 bool done = false;
                                 int newOrderSageNumber = 0;
@@ -802,7 +803,7 @@ namespace LanriTec {
                             Console.WriteLine(ex);
                             string output = "SDO Generated the Following Error while adding a Quote: \n\n" + ex.ToString();
                             File.WriteAllText(failedFolderLocationQuotes + "\\" + failedFileName + "Error.txt", output);
-                            File.Move(failedFileLocation, failedFolderLocationOrders + "\\" + failedFileName);
+                            File.Move(failedFileLocation, failedFolderLocationQuotes + "\\" + failedFileName);
                         }
                     }
                     else
