@@ -62,6 +62,16 @@ namespace LanriTec {
                         {
                             foreach (var file in newFiles) 
                             {
+                                // The file name is the text after the last backslash. For example,
+                                // "C:\exports\Exported order 12.csv" gives "Exported order
+                                // 12.csv".
+                                string[] filePathTokens = file.Split('\\');
+                                string fileName = filePathTokens[filePathTokens.Length - 1];
+                                // These are set before connecting and parsing. If any of that,
+                                // creating or posting throws, the catch block moves this file and
+                                // not the previous one.
+                                failedFileName = fileName;
+                                failedFileLocation = file;
                                 // The session is dropped at the end of every file, so this check
                                 // reconnects at the start of each one. Each file is posted in its
                                 // own login session.
@@ -71,17 +81,7 @@ namespace LanriTec {
                                 }
                                 string docType = "Order";
                                 Dictionary<string, List<string>> dict = IntegrationHelper.GetDictOfLists(file);
-                                // The file name is the text after the last backslash. For example,
-                                // "C:\exports\Exported order 12.csv" gives "Exported order
-                                // 12.csv".
-                                string[] filePathTokens = file.Split('\\');
                                 SageDataObject300.SopPost newOrder;
-                                string fileName = filePathTokens[filePathTokens.Length - 1];
-                                // These are set before CreateNewOrder. If creating or posting
-                                // throws, the catch block moves this file and not the previous
-                                // one.
-                                failedFileName = fileName;
-                                failedFileLocation = file;
                                 newOrder = sageIntegrator.CreateNewOrder(dict, false); //the created Sage Order object
                                 bool done = false;
                                 int newOrderSageNumber = 0;
@@ -123,10 +123,9 @@ namespace LanriTec {
                                             targetFilename = fileName.Replace(".csv", "_" + Convert.ToString(i) + ".csv");
                                         }
                                     }
-                                    // The results note uses the original file name, not the
-                                    // suffixed one. A second file with the same name overwrites
-                                    // the earlier note.
-                                    string resultsPath = successFolderLocationOrders + "\\" + fileName + "Results.txt";
+                                    // The results note takes the suffixed name, so a second file
+                                    // with the same name keeps the earlier note.
+                                    string resultsPath = successFolderLocationOrders + "\\" + targetFilename + "Results.txt";
                                     Console.WriteLine(output + "\n The following " + TelrenixOrderID + " imported in to Sage as " + docType + " number: " + newOrderSageNumber + " at Customer: " + customerID);
                                     File.WriteAllText(resultsPath, output + "\n The following " + TelrenixOrderID + " imported in to Sage as " + docType + " number: " + newOrderSageNumber + " at Customer: " + customerID);
                                     // The note is written before the move. The source file is only
@@ -148,9 +147,12 @@ namespace LanriTec {
                                     string errorPath = failedFolderLocationOrders + "\\" + fileName + "Error.txt";
                                     Console.WriteLine(output);
                                     File.WriteAllText(errorPath, output );
-                                    // File.Move throws if a file with this name is already in the
-                                    // failed folder. That exception lands in the catch block
-                                    // below.
+                                    // As for payments, a file with this name already in the
+                                    // failed folder is replaced, so the move cannot collide.
+                                    if (File.Exists(failedFolderLocationOrders + "\\" + fileName))
+                                    {
+                                        File.Delete(failedFolderLocationOrders + "\\" + fileName);
+                                    }
                                     File.Move(file, failedFolderLocationOrders + "\\" + fileName);
                                 }
                                 // The session is closed after every file, whether it succeeded or
@@ -180,6 +182,10 @@ namespace LanriTec {
                             // loop. The success branch resets them to empty, so they only name a
                             // file while that file is in progress.
                             File.WriteAllText(failedFolderLocationOrders + "\\" + failedFileName + "Error.txt", output);
+                            if (File.Exists(failedFolderLocationOrders + "\\" + failedFileName))
+                            {
+                                File.Delete(failedFolderLocationOrders + "\\" + failedFileName);
+                            }
                             File.Move(failedFileLocation, failedFolderLocationOrders + "\\" + failedFileName);
                         }
                     }
@@ -199,17 +205,17 @@ namespace LanriTec {
                         {
                             foreach (var file in newFiles)
                             {
+                                string[] filePathTokens = file.Split('\\');
+                                string fileName = filePathTokens[filePathTokens.Length - 1];
+                                failedFileName = fileName;
+                                failedFileLocation = file;
                                 if (!sageIntegrator.IsConnected)
                                 {
                                     sageIntegrator.Connect(workSpaceName, username, password);
                                 }
                                 string docType = "Credit";
                                 Dictionary<string, List<string>> dict = IntegrationHelper.GetDictOfLists(file);
-                                string[] filePathTokens = file.Split('\\');
                                 SageDataObject300.InvoicePost newCreditInvoice;
-                                string fileName = filePathTokens[filePathTokens.Length - 1];
-                                failedFileName = fileName;
-                                failedFileLocation = file;
                                 // The second argument is passed as false here, as in the other
                                 // callers that take one.
                                 newCreditInvoice = sageIntegrator.CreateNewCreditNoteBasic(dict, false);
@@ -245,7 +251,7 @@ namespace LanriTec {
                                             targetFilename = fileName.Replace(".csv", "_" + Convert.ToString(i) + ".csv");
                                         }
                                     }
-                                    string resultsPath = successFolderLocationCreditRequests + "\\" + fileName + "Results.txt";
+                                    string resultsPath = successFolderLocationCreditRequests + "\\" + targetFilename + "Results.txt";
                                     Console.WriteLine(output + "\n The following " + TelrenixOrderID + " imported in to Sage as " + docType + " number: " + newOrderSageNumber + " at Customer: " + customerID);
                                     File.WriteAllText(resultsPath, output + "\n The following " + TelrenixOrderID + " imported in to Sage as " + docType + " number: " + newOrderSageNumber + " at Customer: " + customerID);
                                     File.Move(file, successFolderLocationCreditRequests + "\\" + targetFilename);
@@ -262,6 +268,10 @@ namespace LanriTec {
                                     string errorPath = failedFolderLocationCreditRequests + "\\" + fileName + "Error.txt";
                                     Console.WriteLine(output);
                                     File.WriteAllText(errorPath, output);
+                                    if (File.Exists(failedFolderLocationCreditRequests + "\\" + fileName))
+                                    {
+                                        File.Delete(failedFolderLocationCreditRequests + "\\" + fileName);
+                                    }
                                     File.Move(file, failedFolderLocationCreditRequests + "\\" + fileName);
                                 }
                                 sageIntegrator.Disconnect();
@@ -282,6 +292,10 @@ namespace LanriTec {
                             Console.WriteLine(ex);
                             string output = "SDO Generated the Following Error while adding a Credit Request: \n\n" + ex.ToString();
                             File.WriteAllText(failedFolderLocationCreditRequests + "\\" + failedFileName + "Error.txt", output);
+                            if (File.Exists(failedFolderLocationCreditRequests + "\\" + failedFileName))
+                            {
+                                File.Delete(failedFolderLocationCreditRequests + "\\" + failedFileName);
+                            }
                             File.Move(failedFileLocation, failedFolderLocationCreditRequests + "\\" + failedFileName);
                         }
                     }
@@ -300,16 +314,16 @@ namespace LanriTec {
                         {
                             foreach (var file in newFiles) 
                             {
+                                string[] filePathTokens = file.Split('\\');
+                                string fileName = filePathTokens[filePathTokens.Length - 1];
+                                failedFileName = fileName;
+                                failedFileLocation = file;
                                 if (!sageIntegrator.IsConnected) 
                                 {
                                     sageIntegrator.Connect(workSpaceName, username, password);
                                 }
                                 Dictionary<string, List<string>> dict = IntegrationHelper.GetDictOfLists(file);
                                 string docType = "Invoice";
-                                string[] filePathTokens = file.Split('\\');
-                                string fileName = filePathTokens[filePathTokens.Length - 1];
-                                failedFileName = fileName;
-                                failedFileLocation = file;
                                 SageDataObject300.InvoicePost newInvoice = sageIntegrator.CreateNewInvoice(dict); // Creates an Invoice in Memory
                                 bool done = false;
                                 if (sageIntegrator.ErrorsImporting.Equals(""))
@@ -346,12 +360,19 @@ namespace LanriTec {
                                     {
                                         TelrenixName = dict["Invoice ID"][0];
                                     }
-                                    string resultsPath = successFolderLocationOrders + "\\" + fileName + "Results.txt";
+                                    string resultsPath = successFolderLocationOrders + "\\" + targetFilename + "Results.txt";
                                     // The invoice number is read after Update, because Sage
                                     // assigns it when the post succeeds.
                                     string invoiceSageNumber = SDOHelper.Read(newInvoice.Header, "INVOICE_NUMBER").ToString();
-                                    Console.WriteLine(output + "\n The following " + TelrenixName + " imported in to Sage as " + docType + " number: " + invoiceSageNumber + " at Customer: " + customerID + dict.ToString());
-                                    File.WriteAllText(resultsPath, output + "\n The following " + TelrenixName + " imported in to Sage as " + docType + " number: " + invoiceSageNumber + " at Customer: " + customerID + dict.ToString());
+                                    // The note ends with each CSV column and its values, one
+                                    // column a line.
+                                    string dictText = "";
+                                    foreach (var pair in dict)
+                                    {
+                                        dictText += "\n" + pair.Key + ": " + String.Join(", ", pair.Value);
+                                    }
+                                    Console.WriteLine(output + "\n The following " + TelrenixName + " imported in to Sage as " + docType + " number: " + invoiceSageNumber + " at Customer: " + customerID + dictText);
+                                    File.WriteAllText(resultsPath, output + "\n The following " + TelrenixName + " imported in to Sage as " + docType + " number: " + invoiceSageNumber + " at Customer: " + customerID + dictText);
                                     File.Move(file, successFolderLocationOrders + "\\" + targetFilename);
                                 }
                                 else
@@ -364,6 +385,10 @@ namespace LanriTec {
                                     string errorPath = failedFolderLocationOrders + "\\" + fileName + "Error.txt";
                                     Console.WriteLine(output);
                                     File.WriteAllText(errorPath, output);
+                                    if (File.Exists(failedFolderLocationOrders + "\\" + fileName))
+                                    {
+                                        File.Delete(failedFolderLocationOrders + "\\" + fileName);
+                                    }
                                     File.Move(file, failedFolderLocationOrders + "\\" + fileName);
                                 }
                                 // In this function both branches reset the shared file variables,
@@ -391,6 +416,10 @@ namespace LanriTec {
                             string output = "SDO Generated the Following Error while adding an Invoice: \n\n" + ex.ToString();
                             string errorPath = failedFolderLocationOrders + "\\" + failedFileName + "Error.txt";
                             // Here the file is moved before the error note is written.
+                            if (File.Exists(failedFolderLocationOrders + "\\" + failedFileName))
+                            {
+                                File.Delete(failedFolderLocationOrders + "\\" + failedFileName);
+                            }
                             File.Move(failedFileLocation, failedFolderLocationOrders + "\\" + failedFileName);
                             File.WriteAllText(errorPath, output );
                         }
@@ -408,6 +437,10 @@ namespace LanriTec {
                         {
                             foreach (var file in newFiles) 
                             {
+                                string[] filePathTokens = file.Split('\\');
+                                string fileName = filePathTokens[filePathTokens.Length - 1];
+                                failedFileName = fileName;
+                                failedFileLocation = file;
                                 if (!sageIntegrator.IsConnected) 
                                 {
                                     sageIntegrator.Connect(workSpaceName, username, password);
@@ -415,10 +448,6 @@ namespace LanriTec {
 
                                 Dictionary<string, List<string>> dict = IntegrationHelper.GetDictOfLists(file);
                                 string docType = "Quote";
-                                string[] filePathTokens = file.Split('\\');
-                                string fileName = filePathTokens[filePathTokens.Length - 1];
-                                failedFileName = fileName;
-                                failedFileLocation = file;
                                 // CreateNewQuote returns a sales order post. The quote's number is
                                 // read from ORDER_NUMBER below.
                                 SageDataObject300.SopPost newQuote = sageIntegrator.CreateNewQuote(dict); //Create new Quote in Memory
@@ -447,7 +476,7 @@ namespace LanriTec {
                                     // throws after the quote is already posted, and the file is
                                     // handled by the catch block.
                                     string TelrenixName = dict["Notes2"][0];
-                                    string resultsPath = successFolderLocationQuotes + "\\" + fileName + "Results.txt";
+                                    string resultsPath = successFolderLocationQuotes + "\\" + targetFilename + "Results.txt";
                                     int newQuoteSageNumber = SDOHelper.Read(newQuote.Header, "ORDER_NUMBER");
                                     Console.WriteLine(output + "\n The following " + TelrenixName + " imported in to Sage as " + docType + " number: " + newQuoteSageNumber.ToString() + " at Customer: " + customerID);
                                     File.WriteAllText(resultsPath, output + "\n The following " + TelrenixName + " imported in to Sage as " + docType + " number: " + newQuoteSageNumber.ToString() + " at Customer: " + customerID);
@@ -465,6 +494,10 @@ namespace LanriTec {
                                     string errorPath = failedFolderLocationQuotes + "\\" + fileName + "Error.txt";
                                     Console.WriteLine(output);
                                     File.WriteAllText(errorPath, output);
+                                    if (File.Exists(failedFolderLocationQuotes + "\\" + fileName))
+                                    {
+                                        File.Delete(failedFolderLocationQuotes + "\\" + fileName);
+                                    }
                                     File.Move(file, failedFolderLocationQuotes + "\\" + fileName);
                                 }
                                 sageIntegrator.Disconnect();
@@ -486,6 +519,10 @@ namespace LanriTec {
                             Console.WriteLine(ex);
                             string output = "SDO Generated the Following Error while adding a Quote: \n\n" + ex.ToString();
                             File.WriteAllText(failedFolderLocationQuotes + "\\" + failedFileName + "Error.txt", output);
+                            if (File.Exists(failedFolderLocationQuotes + "\\" + failedFileName))
+                            {
+                                File.Delete(failedFolderLocationQuotes + "\\" + failedFileName);
+                            }
                             File.Move(failedFileLocation, failedFolderLocationQuotes + "\\" + failedFileName);
                         }
                     }
@@ -506,14 +543,14 @@ namespace LanriTec {
                             foreach (var file in newFiles)
                             {
                                 Console.WriteLine("Found file:" + file);                               
-                                // Here the CSV is parsed before connecting. A file that fails to
-                                // parse never opens a Sage session.
-                                Dictionary<string, List<string>> dict = IntegrationHelper.GetDictOfLists(file);
                                 string docType = "Purchase Payments";
                                 string[] filePathTokens = file.Split('\\');
                                 string fileName = filePathTokens[filePathTokens.Length - 1];
                                 failedFileName = fileName.ToString();
                                 failedFileLocation = file;
+                                // Here the CSV is parsed before connecting. A file that fails to
+                                // parse never opens a Sage session.
+                                Dictionary<string, List<string>> dict = IntegrationHelper.GetDictOfLists(file);
                                 if (!sageIntegrator.IsConnected)
                                 {
                                     sageIntegrator.Connect(workSpaceName, username, password);
@@ -546,7 +583,7 @@ namespace LanriTec {
                                     // or indexing throws.
                                     string customerID = dict["ACCOUNT_REF"][0];
                                     string TelrenixName = dict["ID"][0];
-                                    string resultsPath = successFolderLocationPurchasePayment + "\\" + fileName + "Results.txt";
+                                    string resultsPath = successFolderLocationPurchasePayment + "\\" + targetFilename + "Results.txt";
                                     Console.WriteLine(output + "\n The following Telrenix Payment form:" + TelrenixName + " imported in to Sage as " + docType + " number: " + PurchesPaymentUNIQUE_REF + " at Customer: " + customerID);
                                     File.WriteAllText(resultsPath, output + "\n The following Telrenix Payment form:" + TelrenixName + " imported in to Sage as " + docType + " number: " + PurchesPaymentUNIQUE_REF + " at Customer: " + customerID);
                                     File.Move(file, successFolderLocationPurchasePayment + "\\" + targetFilename);
@@ -562,9 +599,8 @@ namespace LanriTec {
                                     Console.WriteLine(output);
                                     File.WriteAllText(errorPath, output);
                                     string filePath = failedFolderLocationPurchasePayment + "\\" + fileName;
-                                    // Unlike the other types, a failed payment replaces any
-                                    // same-named file already in the failed folder, so the move
-                                    // cannot collide.
+                                    // A failed payment replaces any same-named file already in
+                                    // the failed folder, so the move cannot collide.
                                     if (File.Exists(filePath))
                                     {
                                         File.Delete(filePath);
@@ -666,7 +702,7 @@ namespace LanriTec {
                                             targetFilename = fileName.Replace(".csv", "_" + Convert.ToString(i) + ".csv");
                                         }
                                     }
-                                    string resultsPath = successFolderLocationOrders + "\\" + fileName + "Results.txt";
+                                    string resultsPath = successFolderLocationOrders + "\\" + targetFilename + "Results.txt";
                                     Console.WriteLine(output + "\n The following " + TelrenixOrderID + " imported in to Sage as " + docType + " number: " + newOrderSageNumber + " at Customer: " + customerID);
                                     File.WriteAllText(resultsPath, output + "\n The following " + TelrenixOrderID + " imported in to Sage as " + docType + " number: " + newOrderSageNumber + " at Customer: " + customerID);
                                     File.Move(file, successFolderLocationOrders + "\\" + targetFilename);
@@ -683,6 +719,10 @@ namespace LanriTec {
                                     string errorPath = failedFolderLocationOrders + "\\" + fileName + "Error.txt";
                                     Console.WriteLine(output);
                                     File.WriteAllText(errorPath, output);
+                                    if (File.Exists(failedFolderLocationOrders + "\\" + fileName))
+                                    {
+                                        File.Delete(failedFolderLocationOrders + "\\" + fileName);
+                                    }
                                     File.Move(file, failedFolderLocationOrders + "\\" + fileName);
                                 }
                                 sageIntegrator.Disconnect();
@@ -704,6 +744,10 @@ namespace LanriTec {
                             Console.WriteLine(ex);
                             string output = "SDO Generated the Following Error while adding a Sales Order: \n\n" + ex.ToString();
                             File.WriteAllText(failedFolderLocationOrders + "\\" + failedFileName + "Error.txt", output);
+                            if (File.Exists(failedFolderLocationOrders + "\\" + failedFileName))
+                            {
+                                File.Delete(failedFolderLocationOrders + "\\" + failedFileName);
+                            }
                             File.Move(failedFileLocation, failedFolderLocationOrders + "\\" + failedFileName);
                         }
                     }
@@ -721,6 +765,10 @@ namespace LanriTec {
                         {
                             foreach (var file in newFiles)
                             {
+                                string[] filePathTokens = file.Split('\\');
+                                string fileName = filePathTokens[filePathTokens.Length - 1];
+                                failedFileName = fileName;
+                                failedFileLocation = file;
                                 if (!sageIntegrator.IsConnected)
                                 {
                                     sageIntegrator.Connect(workSpaceName, username, password);
@@ -728,10 +776,6 @@ namespace LanriTec {
 
                                 Dictionary<string, List<string>> dict = IntegrationHelper.GetDictOfLists(file);
                                 string docType = "Quote";
-                                string[] filePathTokens = file.Split('\\');
-                                string fileName = filePathTokens[filePathTokens.Length - 1];
-                                failedFileName = fileName;
-                                failedFileLocation = file;
                                 // printout is passed through from the "debug" argument.
                                 SageDataObject300.SopPost newQuote = sageIntegrator.CreateNewQuoteBasic(dict, printout); //Create new Quote in Memory
                                 bool done = false;
@@ -764,7 +808,7 @@ namespace LanriTec {
                                     {
                                         TelrenixName = "not aviable";
                                     }
-                                    string resultsPath = successFolderLocationQuotes + "\\" + fileName + "Results.txt";
+                                    string resultsPath = successFolderLocationQuotes + "\\" + targetFilename + "Results.txt";
                                     int newQuoteSageNumber = SDOHelper.Read(newQuote.Header, "ORDER_NUMBER");
                                     Console.WriteLine(output + "\n The following " + TelrenixName + " imported in to Sage as " + docType + " number: " + newQuoteSageNumber.ToString() + " at Customer: " + customerID);
                                     File.WriteAllText(resultsPath, output + "\n The following " + TelrenixName + " imported in to Sage as " + docType + " number: " + newQuoteSageNumber.ToString() + " at Customer: " + customerID);
@@ -782,6 +826,10 @@ namespace LanriTec {
                                     string errorPath = failedFolderLocationQuotes + "\\" + fileName + "Error.txt";
                                     Console.WriteLine(output);
                                     File.WriteAllText(errorPath, output);
+                                    if (File.Exists(failedFolderLocationQuotes + "\\" + fileName))
+                                    {
+                                        File.Delete(failedFolderLocationQuotes + "\\" + fileName);
+                                    }
                                     File.Move(file, failedFolderLocationQuotes + "\\" + fileName);
                                 }
                                 sageIntegrator.Disconnect();
@@ -803,6 +851,10 @@ namespace LanriTec {
                             Console.WriteLine(ex);
                             string output = "SDO Generated the Following Error while adding a Quote: \n\n" + ex.ToString();
                             File.WriteAllText(failedFolderLocationQuotes + "\\" + failedFileName + "Error.txt", output);
+                            if (File.Exists(failedFolderLocationQuotes + "\\" + failedFileName))
+                            {
+                                File.Delete(failedFolderLocationQuotes + "\\" + failedFileName);
+                            }
                             File.Move(failedFileLocation, failedFolderLocationQuotes + "\\" + failedFileName);
                         }
                     }
@@ -867,7 +919,7 @@ namespace LanriTec {
                                             targetFilename = fileName.Replace(".csv", "_" + Convert.ToString(i) + ".csv");
                                         }
                                     }
-                                    string resultsPath = successFolderLocationOrders + "\\" + fileName + "Results.txt";
+                                    string resultsPath = successFolderLocationOrders + "\\" + targetFilename + "Results.txt";
                                     Console.WriteLine(output + "\n The following " + TelrenixOrderID + " imported in to Sage as " + docType + " number: " + newOrderSageNumber + " at Customer: " + customerID);
                                     File.WriteAllText(resultsPath, output + "\n The following " + TelrenixOrderID + " imported in to Sage as " + docType + " number: " + newOrderSageNumber + " at Customer: " + customerID);
                                     File.Move(file, successFolderLocationOrders + "\\" + targetFilename);
@@ -882,6 +934,10 @@ namespace LanriTec {
                                     string errorPath = failedFolderLocationOrders + "\\" + fileName + "Error.txt";
                                     Console.WriteLine(output);
                                     File.WriteAllText(errorPath, output);
+                                    if (File.Exists(failedFolderLocationOrders + "\\" + fileName))
+                                    {
+                                        File.Delete(failedFolderLocationOrders + "\\" + fileName);
+                                    }
                                     File.Move(file, failedFolderLocationOrders + "\\" + fileName);
                                 }
                                 sageIntegrator.Disconnect();
@@ -910,6 +966,10 @@ namespace LanriTec {
                             File.WriteAllText(failedFolderLocationOrders + "\\" + fileName + "Error.txt", output);
                             string newPath = failedFolderLocationOrders + "\\" + fileName;
                             Console.Write("Moving file from:" + failedFileLocation + " failedFolderLocation: " + newPath);
+                            if (File.Exists(newPath))
+                            {
+                                File.Delete(newPath);
+                            }
                             File.Move(failedFileLocation, newPath);
                         }
                     }

@@ -117,6 +117,9 @@ namespace LanriTec.Tests
                 Assert.Contains("Header-ACCOUNT_REF", File.ReadAllText(Path.Combine(Folder("Orders", "Failed"), fileName + "Error.txt")));
                 Assert.True(File.Exists(Path.Combine(Folder("Orders", "Failed"), fileName)));
             }
+            Export("Exported order 2.csv", "Header-NOTES_2,Item-STOCK_CODE\nOrder 2 again,WID-1\n");
+            Run("orders");
+            Assert.Contains("Order 2 again", File.ReadAllText(Path.Combine(Folder("Orders", "Failed"), "Exported order 2.csv")));
             Assert.Empty(Directory.GetFiles(exports));
         }
 
@@ -181,11 +184,14 @@ namespace LanriTec.Tests
 
             Run("payments", "\n", "Missing");
             Run("orders", "\n", "Missing");
+            Export("Exported order 5.csv", "Header-ACCOUNT_REF,Item-STOCK_CODE\nACME01,WID-1\n");
+            Run("orders", "\n", "Missing");
 
             Assert.Contains("SDO Generated the Following Error", File.ReadAllText(Path.Combine(Folder("PurchasePayment", "Failed"), "Purchase Payment 4.csvError.txt")));
             Assert.True(File.Exists(Path.Combine(Folder("PurchasePayment", "Failed"), "Purchase Payment 4.csv")));
             Assert.Contains("SDO Generated the Following Error", File.ReadAllText(Path.Combine(Folder("Orders", "Failed"), "Exported order 5.csvError.txt")));
             Assert.True(File.Exists(Path.Combine(Folder("Orders", "Failed"), "Exported order 5.csv")));
+            Assert.Empty(Directory.GetFiles(exports));
         }
 
         [Fact]
