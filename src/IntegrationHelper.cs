@@ -14,7 +14,6 @@ namespace LanriTec
         public static Dictionary<string,List<string>> GetDictOfLists(string fileLocation)
         {
             Dictionary<string, List<string>> columnDict = new Dictionary<string, List<string>>();
-            List<string[]> recordsNestedList = new List<string[]>();
                        
             using (StreamReader streamReader = new StreamReader(fileLocation))
             {
@@ -51,10 +50,6 @@ namespace LanriTec
                             }
                             i++;
                         }
-                        // These copies are filled but never returned; only columnDict leaves the
-                        // method.
-                        recordsNestedList.Add(row);
-
                     }
 
                 }

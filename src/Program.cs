@@ -546,7 +546,7 @@ namespace LanriTec {
                                 string docType = "Purchase Payments";
                                 string[] filePathTokens = file.Split('\\');
                                 string fileName = filePathTokens[filePathTokens.Length - 1];
-                                failedFileName = fileName.ToString();
+                                failedFileName = fileName;
                                 failedFileLocation = file;
                                 // Here the CSV is parsed before connecting. A file that fails to
                                 // parse never opens a Sage session.
@@ -898,7 +898,6 @@ namespace LanriTec {
                                 {
                                     newOrderSageNumber = SDOHelper.Read(newInvoice.Header, "INVOICE_NUMBER");
                                     customerID = SDOHelper.Read(newInvoice.Header, "ACCOUNT_REF");
-                                    customerID = SDOHelper.Read(newInvoice.Header, "ACCOUNT_REF");
                                     if (dict.ContainsKey("Header-NOTES_2"))
                                     { 
                                     TelrenixOrderID = dict["Header-NOTES_2"][0];
@@ -989,7 +988,7 @@ namespace LanriTec {
                         for (int i = 0; i < args.Length; i++) {args[i]= args[i].TrimStart(new char[] {'/'});} //ramoving slash from the agument, due to inconsistnecy in passing agruments from Windows, some tends to pass slash and some don't
                         // Matching is case-insensitive through ToLower, so "OrdersOLD" matches
                         // "ordersold".
-                        if (args[0].ToLower() == "h" || args[0].ToLower() == "help" || args[0].ToLower() == "h") {printHelp(); }     //else switches to the reapective inport function
+                        if (args[0].ToLower() == "h" || args[0].ToLower() == "help") {printHelp(); }     //else switches to the reapective inport function
                         else if (args[0].ToLower() == "all") {
                             // "all" runs the older importers in turn. An exception that escapes
                             // one of them reaches the outer catch, and the later ones do not run.
@@ -1090,9 +1089,8 @@ namespace LanriTec {
                 string output = "At " + d.ToString("dddd, dd MMMM yyyy") + " ,the following error occured: \n" + mainProgramThrown.ToString();
                 // The file name uses hyphens in the time part, for example "HH-mm", because a
                 // colon is not allowed in Windows file names. Two failures in the same minute
-                // write to the same file, and the later one overwrites it. The @ prefix on the
-                // variable name has no effect.
-                File.WriteAllText(@errorFolderLocation + "\\" + d.ToString("yyyy-MM-dd'T'HH-mm")+ "Error.txt", output);
+                // write to the same file, and the later one overwrites it.
+                File.WriteAllText(errorFolderLocation + "\\" + d.ToString("yyyy-MM-dd'T'HH-mm")+ "Error.txt", output);
             }
         }
     }
