@@ -20,7 +20,7 @@ namespace LanriTec {
                 // picks up a file.
                 string creditRequestExportsDirectory = orderExportsDirectory;
                 string quoteExportsDirectory = orderExportsDirectory;
-                string PurchasePaymentExportsDirectory = orderExportsDirectory;
+                string purchasePaymentExportsDirectory = orderExportsDirectory;
                 string invoiceExportsDirectory = orderExportsDirectory;
                 string username = ConfigurationManager.AppSettings.Get("username");
                 string password = ConfigurationManager.AppSettings.Get("password");
@@ -220,7 +220,7 @@ namespace LanriTec {
                                 // callers that take one.
                                 newCreditInvoice = sageIntegrator.CreateNewCreditNoteBasic(dict, false);
                                 bool done = false;
-                                int newOrderSageNumber = 0;
+                                int newCreditSageNumber = 0;
                                 string TelrenixOrderID = "";
                                 string customerID = "";
                                 if (sageIntegrator.ErrorsImporting.Equals(""))
@@ -229,7 +229,7 @@ namespace LanriTec {
                                 }
                                 if (done) 
                                 {
-                                    newOrderSageNumber = SDOHelper.Read(newCreditInvoice.Header, "INVOICE_NUMBER");
+                                    newCreditSageNumber = SDOHelper.Read(newCreditInvoice.Header, "INVOICE_NUMBER");
                                     customerID = SDOHelper.Read(newCreditInvoice.Header, "ACCOUNT_REF");
                                     if (dict.ContainsKey("TelrenixOrderNumber"))
                                     {
@@ -252,8 +252,8 @@ namespace LanriTec {
                                         }
                                     }
                                     string resultsPath = successFolderLocationCreditRequests + "\\" + targetFilename + "Results.txt";
-                                    Console.WriteLine(output + "\n The following " + TelrenixOrderID + " imported in to Sage as " + docType + " number: " + newOrderSageNumber + " at Customer: " + customerID);
-                                    File.WriteAllText(resultsPath, output + "\n The following " + TelrenixOrderID + " imported in to Sage as " + docType + " number: " + newOrderSageNumber + " at Customer: " + customerID);
+                                    Console.WriteLine(output + "\n The following " + TelrenixOrderID + " imported in to Sage as " + docType + " number: " + newCreditSageNumber + " at Customer: " + customerID);
+                                    File.WriteAllText(resultsPath, output + "\n The following " + TelrenixOrderID + " imported in to Sage as " + docType + " number: " + newCreditSageNumber + " at Customer: " + customerID);
                                     File.Move(file, successFolderLocationCreditRequests + "\\" + targetFilename);
                                     failedFileName = "";
                                     failedFileLocation = "";
@@ -535,7 +535,7 @@ namespace LanriTec {
                 // by the other types.
                 void submitPaymentsToSage()
                 {
-                    List<string> newFiles = IntegrationHelper.GetNewPurchasePaymentFileNames(PurchasePaymentExportsDirectory, "Purchase Payment*.csv");
+                    List<string> newFiles = IntegrationHelper.GetNewPurchasePaymentFileNames(purchasePaymentExportsDirectory, "Purchase Payment*.csv");
                     if (newFiles.Count > 0)
                     {
                         try
@@ -565,7 +565,7 @@ namespace LanriTec {
                                 {
                                     // The unique reference is read after Update has posted the
                                     // transaction, and it is reported as the payment number.
-                                    string PurchesPaymentUNIQUE_REF = sageIntegrator.GetPurchesPaymentUNIQUE_REF(newTransaction);
+                                    string PurchasePaymentUNIQUE_REF = sageIntegrator.GetPurchasePaymentUNIQUE_REF(newTransaction);
                                     string output = sageIntegrator.ErrorsImporting;
                                     string targetFilename = fileName;
                                     if (File.Exists(successFolderLocationPurchasePayment + "\\" + targetFilename))
@@ -584,8 +584,8 @@ namespace LanriTec {
                                     string customerID = dict["ACCOUNT_REF"][0];
                                     string TelrenixName = dict["ID"][0];
                                     string resultsPath = successFolderLocationPurchasePayment + "\\" + targetFilename + "Results.txt";
-                                    Console.WriteLine(output + "\n The following Telrenix Payment form:" + TelrenixName + " imported in to Sage as " + docType + " number: " + PurchesPaymentUNIQUE_REF + " at Customer: " + customerID);
-                                    File.WriteAllText(resultsPath, output + "\n The following Telrenix Payment form:" + TelrenixName + " imported in to Sage as " + docType + " number: " + PurchesPaymentUNIQUE_REF + " at Customer: " + customerID);
+                                    Console.WriteLine(output + "\n The following Telrenix Payment form:" + TelrenixName + " imported in to Sage as " + docType + " number: " + PurchasePaymentUNIQUE_REF + " at Customer: " + customerID);
+                                    File.WriteAllText(resultsPath, output + "\n The following Telrenix Payment form:" + TelrenixName + " imported in to Sage as " + docType + " number: " + PurchasePaymentUNIQUE_REF + " at Customer: " + customerID);
                                     File.Move(file, successFolderLocationPurchasePayment + "\\" + targetFilename);
                                 }
                                 else
@@ -887,7 +887,7 @@ namespace LanriTec {
                                 failedFileName = fileName;
                                 newInvoice = sageIntegrator.CreateNewInvoiceBasic(dict, printout,false);
                                 bool done = false;
-                                int newOrderSageNumber = 0;
+                                int newInvoiceSageNumber = 0;
                                 string TelrenixOrderID = "";
                                 string customerID = "";
                                 if (sageIntegrator.ErrorsImporting.Equals(""))
@@ -896,7 +896,7 @@ namespace LanriTec {
                                 }
                                 if (done)
                                 {
-                                    newOrderSageNumber = SDOHelper.Read(newInvoice.Header, "INVOICE_NUMBER");
+                                    newInvoiceSageNumber = SDOHelper.Read(newInvoice.Header, "INVOICE_NUMBER");
                                     customerID = SDOHelper.Read(newInvoice.Header, "ACCOUNT_REF");
                                     if (dict.ContainsKey("Header-NOTES_2"))
                                     { 
@@ -919,8 +919,8 @@ namespace LanriTec {
                                         }
                                     }
                                     string resultsPath = successFolderLocationOrders + "\\" + targetFilename + "Results.txt";
-                                    Console.WriteLine(output + "\n The following " + TelrenixOrderID + " imported in to Sage as " + docType + " number: " + newOrderSageNumber + " at Customer: " + customerID);
-                                    File.WriteAllText(resultsPath, output + "\n The following " + TelrenixOrderID + " imported in to Sage as " + docType + " number: " + newOrderSageNumber + " at Customer: " + customerID);
+                                    Console.WriteLine(output + "\n The following " + TelrenixOrderID + " imported in to Sage as " + docType + " number: " + newInvoiceSageNumber + " at Customer: " + customerID);
+                                    File.WriteAllText(resultsPath, output + "\n The following " + TelrenixOrderID + " imported in to Sage as " + docType + " number: " + newInvoiceSageNumber + " at Customer: " + customerID);
                                     File.Move(file, successFolderLocationOrders + "\\" + targetFilename);
                                 }
                                 else

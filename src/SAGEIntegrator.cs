@@ -107,7 +107,7 @@ namespace LanriTec
             return CreatePost("TransactionPost", dict, "ACCOUNT_REF", PaymentHeaderColumns, PaymentItemColumns, false, "TYPE", DocumentType.PurchasePayment);
         }
 
-        public string GetPurchesPaymentUNIQUE_REF(TransactionPost post)
+        public string GetPurchasePaymentUNIQUE_REF(TransactionPost post)
         {
             return SDOHelper.Read(post.Header, "UNIQUE_REF").ToString();
         }
